@@ -212,7 +212,7 @@ namespace AdvanceRibbon
                 }
                 return false;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 LogEvent("Exception in IsCommandValidForLicence!!\n" + ex.ToString());
                 return false;
@@ -226,7 +226,7 @@ namespace AdvanceRibbon
                 if (String.IsNullOrEmpty(strCommand)) return null;
                 return strCommand.Remove(0, 2);
             }
-            catch (Exception ex) { LogEvent("Exception in CleanCommandString!!\n" + ex.ToString()); return null; }
+            catch (System.Exception ex) { LogEvent("Exception in CleanCommandString!!\n" + ex.ToString()); return null; }
         }
         #endregion
 
