@@ -47,6 +47,7 @@ namespace AdvanceRibbon
         
         public void LogEvent(string strMessage)
         {
+            Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(strMessage);
         }
 
         private bool IS_NULL(object obj)
