@@ -72,9 +72,9 @@ namespace AdvanceRibbon
 
                 m_nAcadVer = nACAD_Ver;
                 m_strLicence = strLicence;
-                System.DateTime A = System.DateTime.Now;
+                System.DateTime dtNow = System.DateTime.Now;
 
-                LogEvent("\n" + A.Hour.ToString() + ":" + A.Minute.ToString() + ":" + A.Second.ToString());
+                LogEvent("\n" + dtNow.Hour.ToString() + ":" + dtNow.Minute.ToString() + ":" + dtNow.Second.ToString());
                 LogEvent("Entered in AdvanceRibbon, licence: " + strLicence);
 
                 AdvanceRibbonParser();
