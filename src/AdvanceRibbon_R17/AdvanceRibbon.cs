@@ -263,18 +263,18 @@ namespace AdvanceRibbon
 
                 LogEvent("CUI Name: " + cs.MenuGroupName);
                 //Grab the ribbon
-                RibbonWorkspaceCollection ribbonTabs = cs.MenuGroup.RibbonCollection.RibbonContents.Workspaces;
+                RibbonWorkspaceCollection ribbonWorkspaces = cs.MenuGroup.RibbonCollection.RibbonContents.Workspaces;
 
-                if (IS_NULL(ribbonTabs))
+                if (IS_NULL(ribbonWorkspaces))
                     return;
 
                 // For now we save it if we removed (modified) it.
                 bool bShouldSave = false;
 
                 //Loop through and find the old tab.  Removal can only be done using the Id.
-                for (int i = 0; i < ribbonTabs.Count; i++)
+                for (int i = 0; i < ribbonWorkspaces.Count; i++)
                 {
-                    RibbonWorkspace rw = ribbonTabs[i];
+                    RibbonWorkspace rw = ribbonWorkspaces[i];
 
                     if (IS_NULL(rw))
                         continue;
