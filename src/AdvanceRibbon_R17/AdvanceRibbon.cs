@@ -356,11 +356,7 @@ namespace AdvanceRibbon
                     return workspace.Name;
             }
             if (nCount > 0)
-            {
-                Workspace workspace = workspaces[0];
-
-                return workspace.Name;
-            }
+                return workspaces[0].Name;
 
             return "";
         }
